@@ -13,7 +13,8 @@ using Mono.Data.Sqlite;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono's WCF sends a FaultException's text only when exception details are included.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorAplicacion : IKGnDniveWCF
     {
         private static SqliteConnection conexion;
@@ -88,7 +89,7 @@ namespace AppServer
                 }
             }
             ErrorCount = errores.Count;
-            return errores.Count == 0 ? null : errores.ToArray();
+            return errores.Count == 0 ? null : errores.ToArray<object>();
         }
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
@@ -98,7 +99,7 @@ namespace AppServer
             if (Count != -1)
                 filas = filas.Take(Count).ToList();
             RecsOut = filas.Count;
-            return filas.ToArray();
+            return filas.ToArray<object>();
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
@@ -195,7 +196,7 @@ namespace AppServer
             Validar();
             try
             {
-                pDataOUT = Consultar((string)pDataIN[0], pDataIN.Skip(1).ToArray()).ToArray();
+                pDataOUT = Consultar((string)pDataIN[0], pDataIN.Skip(1).ToArray()).ToArray<object>();
                 pStError = "";
                 return 0;
             }
