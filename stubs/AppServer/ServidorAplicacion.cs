@@ -36,7 +36,8 @@ namespace AppServer
         }
 
         /// <summary>
-        /// Runs sql with args as @p0, @p1, ... and returns the rows it reads, NULLs as null.
+        /// Runs sql with args as @p0, @p1, ... and returns the rows it reads, NULLs as null. Rows
+        /// go on the wire as an object[] (ToArray&lt;object&gt;): an object[][] fails to serialize.
         /// </summary>
         private static List<object[]> Consultar(string sql, params object[] args)
         {
@@ -61,9 +62,9 @@ namespace AppServer
             }
         }
 
-        private static string Tabla(string ProviderName)
+        private static string Identificador(string nombre)
         {
-            return "\"" + ProviderName.Replace("\"", "\"\"") + "\"";
+            return "\"" + nombre.Replace("\"", "\"\"") + "\"";
         }
 
         private void Validar()
@@ -81,7 +82,7 @@ namespace AppServer
                 try
                 {
                     string valores = string.Join(", ", fila.Select((v, i) => "@p" + i));
-                    Consultar("INSERT OR REPLACE INTO " + Tabla(ProviderName) + " VALUES (" + valores + ")", fila);
+                    Consultar("INSERT OR REPLACE INTO " + Identificador(ProviderName) + " VALUES (" + valores + ")", fila);
                 }
                 catch (SqliteException ex)
                 {
@@ -95,7 +96,7 @@ namespace AppServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             Validar();
-            List<object[]> filas = Consultar(CommandText == "" ? "SELECT * FROM " + Tabla(ProviderName) : CommandText, Params);
+            List<object[]> filas = Consultar(CommandText == "" ? "SELECT * FROM " + Identificador(ProviderName) : CommandText, Params);
             if (Count != -1)
                 filas = filas.Take(Count).ToList();
             RecsOut = filas.Count;
@@ -127,7 +128,7 @@ namespace AppServer
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             object columna = ((object[])AS_GetParams(ProviderName, ref OwnerData))[0];
-            return Consultar("SELECT * FROM " + Tabla(ProviderName) + " WHERE " + Tabla((string)columna) + " = @p0", ((object[])Row)[0]).FirstOrDefault();
+            return Consultar("SELECT * FROM " + Identificador(ProviderName) + " WHERE " + Identificador((string)columna) + " = @p0", ((object[])Row)[0]).FirstOrDefault();
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
