@@ -47,8 +47,10 @@ namespace KGnDniveBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the old one, and the stored values let
+            // Aborts the channel it replaces, which may be faulted, and the stored values let
             // InicializaServer rebuild it the same way.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKGnDniveWCF>(valueA, valueB).Channel;
         }
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
