@@ -112,9 +112,8 @@ namespace KGnDniveBD
             try
             {
                 Retorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref temp, ref OwnerData);
-                // Params is reset to "" after every call, so the caller never sees the array the
-                // service returned in temp.
-                Params = "";
+                // The caller receives the parameters the service returned in temp.
+                Params = temp;
                 return Retorno;
             }
             catch (FaultException ex)
@@ -125,14 +124,14 @@ namespace KGnDniveBD
             {
                 InicializaServer();
                 Retorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref temp, ref OwnerData);
-                Params = "";
+                Params = temp;
                 return Retorno;
             }
             catch (TimeoutException Ex)
             {
                 InicializaServer();
                 Retorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref temp, ref OwnerData);
-                Params = "";
+                Params = temp;
                 return Retorno;
             }
             catch (Exception Ex)

@@ -88,7 +88,7 @@ namespace KGnDniveBD.Tests
             object filas = cliente.AS_GetRecords("programas", -1, out recs, 0, "SELECT * FROM programas WHERE codigo = @p0", ref parametros, ref owner);
             Assert.Equal(new object[] { new object[] { "CON01", "contabilidad/balance.exe" } }, (object[])filas);
             Assert.Equal(1, recs);
-            Assert.Equal("", parametros);
+            Assert.Equal(new object[] { "CON01" }, (object[])parametros);
             parametros = DBNull.Value;
             Assert.Single((object[])cliente.AS_GetRecords("programas", 1, out recs, 0, null, ref parametros, ref owner));
             Assert.Equal(1, recs);
