@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KactusDiscovery;
 using KGnDniveBD.ServiceReference;
-using System.Windows.Forms;
 
 namespace KGnDniveBD
 {

@@ -1,11 +1,3 @@
-using System;
-using System.CodeDom.Compiler;
-using System.Runtime.Serialization.Formatters.Binary;
-using System.Runtime.Serialization.Json;
-using System.ServiceModel;
-using System.ServiceModel.Channels;
-using System.Xml.Serialization;
-
 namespace KGnDniveBD.ServiceReference
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
