@@ -11,7 +11,7 @@ namespace KGnDniveBD
     [Guid("A22742F2-356D-4F9C-8E21-8A6F06D6E520")]
     public interface IKGnDnive
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

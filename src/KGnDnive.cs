@@ -20,8 +20,8 @@ namespace KGnDniveBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KGnDnive()
@@ -35,22 +35,22 @@ namespace KGnDniveBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // ProgramLogin returns 0 on connection or timeout errors, so during a reconnect only a
             // result of 1 raises here.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
             // Aborts the channel it replaces, which may be faulted, and the stored values let
             // InicializaServer rebuild it the same way.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IKGnDniveWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKGnDniveWCF>(pStServidor, pStPuerto).Channel;
         }
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {

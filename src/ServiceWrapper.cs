@@ -8,17 +8,17 @@ using System.Xml;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the channel to the application server: valueA is its host name or address, valueB
+    /// Builds the channel to the application server: servidor is its host name or address, puerto
     /// its port. NetTcpBinding carries the sessions that the contract requires.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name));
             KnownTypesOperationBehavior.Aplicar(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
