@@ -60,7 +60,7 @@ namespace KGnDniveBD
                 Retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result becomes DBNull so the COM caller receives a Null variant instead
                 // of an empty one.
-                if (Retorno == null) Retorno = System.DBNull.Value;
+                if (Retorno == null) Retorno = DBNull.Value;
                 return Retorno;
             }
             catch (FaultException ex)
@@ -73,14 +73,14 @@ namespace KGnDniveBD
                 // raises reaches the caller unwrapped.
                 InicializaServer();
                 Retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (Retorno == null) Retorno = System.DBNull.Value;
+                if (Retorno == null) Retorno = DBNull.Value;
                 return Retorno;
             }
             catch (TimeoutException Ex)
             {
                 InicializaServer();
                 Retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (Retorno == null) Retorno = System.DBNull.Value;
+                if (Retorno == null) Retorno = DBNull.Value;
                 return Retorno;
             }
             catch (Exception Ex)
@@ -99,7 +99,7 @@ namespace KGnDniveBD
             if (Params is DBNull)
                 Params = "";
             object[] temp;
-            if (!(Params is object[]) || (Params is DBNull))
+            if (!(Params is object[]))
             {
                 temp = new object[1];
                 temp[0] = Params;
@@ -332,9 +332,9 @@ namespace KGnDniveBD
             }
             try
             {
-                object[] findata_out;
-                Retorno = com.Generic(Temp, out findata_out);
-                pDataOUT = findata_out;
+                object[] vector_out;
+                Retorno = com.Generic(Temp, out vector_out);
+                pDataOUT = vector_out;
                 return Retorno;
             }
             catch (FaultException ex)
@@ -438,9 +438,7 @@ namespace KGnDniveBD
         {
             try
             {
-                object[] Progs = (object[])pDataIN;
-                int iRetorno = com.GenerarRMT(Progs);
-                return iRetorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -464,8 +462,7 @@ namespace KGnDniveBD
         {
             try
             {
-                object[] Progs = (object[])pDataIN;
-                com.AsignaEmpresa(Progs);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
