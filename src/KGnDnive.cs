@@ -67,7 +67,7 @@ namespace KGnDniveBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Ex)
+            catch (CommunicationException)
             {
                 // Reconnects and retries once. The retry sits inside the catch, so any failure it
                 // raises reaches the caller unwrapped.
@@ -76,7 +76,7 @@ namespace KGnDniveBD
                 if (Retorno == null) Retorno = DBNull.Value;
                 return Retorno;
             }
-            catch (TimeoutException Ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 Retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -119,14 +119,14 @@ namespace KGnDniveBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 Retorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref temp, ref OwnerData);
                 Params = temp;
                 return Retorno;
             }
-            catch (TimeoutException Ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 Retorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref temp, ref OwnerData);
@@ -162,7 +162,7 @@ namespace KGnDniveBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, temp);
@@ -187,7 +187,7 @@ namespace KGnDniveBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -212,7 +212,7 @@ namespace KGnDniveBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -237,7 +237,7 @@ namespace KGnDniveBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -497,7 +497,7 @@ namespace KGnDniveBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Ex)
+            catch (CommunicationException)
             {
                 // Reconnects, then repeats the cast and the call once. Errors raised by the retry
                 // are not wrapped.
@@ -509,7 +509,7 @@ namespace KGnDniveBD
                 pDataOUT = vector_out;
                 return Retorno;
             }
-            catch (TimeoutException Ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] vector_in = (object[])pDataIN;
